@@ -52,11 +52,12 @@ namespace NemesisCore
                 }
 
                 Dictionary<string, string> vendor = ReadIni(vendorFile);
+                string vendorName = GetValue(vendor, "VendorInformation", "Name");
                 foreach (string device in Split(GetValue(vendor, "VendorInformation", "Devices")))
                 {
                     string section = "DeviceInformation" + device;
                     DlaInfo_t dlaInfo = new DlaInfo_t();
-                    dlaInfo.vendorName = GetValue(vendor, "VendorInformation", "Name");
+                    dlaInfo.vendorName = vendorName;
                     dlaInfo.deviceId = int.Parse(GetValue(vendor, section, "DeviceID"), CultureInfo.InvariantCulture);
                     dlaInfo.deviceName = GetValue(vendor, section, "DeviceName");
                     dlaInfo.deviceDescription = GetValue(vendor, section, "DeviceDescription");
