@@ -92,12 +92,13 @@ namespace Nemesis
                 if (deviceType != value)
                 {
                     deviceType = value;
-                    // A J1939 device always forces LSB. Its ByteOrder change event is raised
+                    // A J1939 device always forces LSB and locks it. Its ByteOrder change event is raised
                     // before the DeviceType event, so listeners see the new byte order first.
                     switch (deviceType)
                     {
                         case DeviceTypes.J1939:
                             ByteOrder = ByteOrderType.LSB;
+                            IsByteOrderSelectable = false;
                             break;
                         default:
                             IsByteOrderSelectable = true;

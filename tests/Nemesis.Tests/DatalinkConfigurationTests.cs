@@ -92,12 +92,15 @@ namespace Nemesis.Tests
         {
             DeviceConfig setup = new DeviceConfig();
             List<string> raised = new List<string>();
+            setup.DeviceType = DeviceTypes.UDS;
+            Assert.True(setup.IsByteOrderSelectable);
             setup.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
 
             setup.DeviceType = DeviceTypes.J1939;
             setup.J1939Name = 5;
             Assert.Equal(ByteOrderType.LSB, setup.ByteOrder);
-            Assert.Equal(new[] { "ByteOrder", "DeviceType", "IsJ1939Name", "J1939Name" }, raised);
+            Assert.False(setup.IsByteOrderSelectable);
+            Assert.Equal(new[] { "ByteOrder", "IsByteOrderSelectable", "DeviceType", "IsJ1939Name", "J1939Name" }, raised);
 
             raised.Clear();
             setup.DeviceType = DeviceTypes.J1939;
