@@ -325,22 +325,22 @@ namespace Nemesis
         /// </summary>
         /// <param name="info">Device information</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string ConvertToString(object info)
+        private static string ConvertToString(DatalinkManager.DlaInfo_t info)
         {
             string deviceString = null;
             // With a description the text reads like "12 (name) description". Without one it reads
             // "12: name". This same text is what GetDeviceId compares against.
-            if (String.IsNullOrWhiteSpace(((DatalinkManager.DlaInfo_t)info).deviceDescription) == false)
+            if (String.IsNullOrWhiteSpace(info.deviceDescription) == false)
             {
                 deviceString = String.Format(CultureInfo.CurrentCulture, "{0} ({1}) {2}",
-                    ((DatalinkManager.DlaInfo_t)info).deviceId,
-                        ((DatalinkManager.DlaInfo_t)info).deviceName, ((DatalinkManager.DlaInfo_t)info).deviceDescription);
+                    info.deviceId,
+                        info.deviceName, info.deviceDescription);
 
             }
             else
             {
                 deviceString = String.Format(CultureInfo.CurrentCulture, "{0}: {1}",
-                    ((DatalinkManager.DlaInfo_t)info).deviceId, ((DatalinkManager.DlaInfo_t)info).deviceName);
+                    info.deviceId, info.deviceName);
             }
             return deviceString;
         }
