@@ -246,18 +246,18 @@ namespace Nemesis
                     }
                 }
             }
-            catch (KeyNotFoundException ex)
+            catch (KeyNotFoundException)
             {
                 // Frame 1 is the caller of GetDeviceId, so the reported method and line point at
                 // the code that asked for the bad vendor. The line number is 0 when no debug
                 // symbols are available.
                 StackFrame stackFrame = new StackFrame(1, true);
-                string filePath = stackFrame.GetMethod().ToString();
+                string methodName = stackFrame.GetMethod().ToString();
                 uint line = (uint)stackFrame.GetFileLineNumber();
                 throw new NemesisException("_dlaInfo[" + vendorName + "]" + "  is null.",
                                            NemesisExceptionCode_t.RP1210_DLL_BAD_ID,
                                            NemesisErrorType_t.PCLINK_ERROR,
-                                           "Method=" + filePath,
+                                           "Method=" + methodName,
                                            line);
             }
             return deviceId;

@@ -239,14 +239,14 @@ namespace Nemesis
                 {
                     // Frame 1 is the caller of this method. File and line data come only when
                     // symbols are available; otherwise the line number is 0.
-                    System.Diagnostics.StackFrame stackTrace = new System.Diagnostics.StackFrame(1,
+                    System.Diagnostics.StackFrame stackFrame = new System.Diagnostics.StackFrame(1,
                             true/*Need Tag file name so need set true, if false, return unknown*/);
-                    string fileName = stackTrace.GetMethod().ToString();
-                    uint lineNumber = (uint)stackTrace.GetFileLineNumber();
+                    string methodName = stackFrame.GetMethod().ToString();
+                    uint lineNumber = (uint)stackFrame.GetFileLineNumber();
 
                     throw new NemesisException(e.Message,
                         NemesisExceptionCode_t.DeviceConfig_WriteConfigFile_IOException,
-                        NemesisErrorType_t.Failure, ErrorCatalog.GetErrorText(250) + fileName, lineNumber);
+                        NemesisErrorType_t.Failure, ErrorCatalog.GetErrorText(250) + methodName, lineNumber);
                 }
             }
         }
@@ -313,14 +313,14 @@ namespace Nemesis
                 }
                 catch (System.SystemException e)
                 {
-                    System.Diagnostics.StackFrame stackTrace = new System.Diagnostics.StackFrame(1,
+                    System.Diagnostics.StackFrame stackFrame = new System.Diagnostics.StackFrame(1,
                             true/*Need Tag file name so need set true, if false, return unknown*/);
-                    string fileName = stackTrace.GetMethod().ToString();
-                    uint lineNumber = (uint)stackTrace.GetFileLineNumber();
+                    string methodName = stackFrame.GetMethod().ToString();
+                    uint lineNumber = (uint)stackFrame.GetFileLineNumber();
 
                     throw new NemesisException(e.Message,
                         NemesisExceptionCode_t.DeviceConfig_ReadConfigFile_IOException,
-                        NemesisErrorType_t.Failure, ErrorCatalog.GetErrorText(250) + fileName, lineNumber);
+                        NemesisErrorType_t.Failure, ErrorCatalog.GetErrorText(250) + methodName, lineNumber);
                 }
             }
         }
