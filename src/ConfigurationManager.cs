@@ -1,5 +1,4 @@
 using System;
-using Nemesis;
 namespace Nemesis
 {
     #region public enum ByteOrderType
